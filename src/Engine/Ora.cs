@@ -1,0 +1,66 @@
+using System;
+using System.Windows.Forms;
+using Oracle.ManagedDataAccess.Client;
+using System.Data;
+using static OraGlance.Engine.Helpers;
+using static OraGlance.Engine.Threads;
+using OraGlance.Forms;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using System.Windows.Forms.DataVisualization.Charting;
+using Oracle.ManagedDataAccess.Types;
+using System.Text;
+
+namespace OraGlance.Engine
+
+{
+    public class Ora
+    {
+        public string dbname;
+        public Int64 dbid;
+        public string dbuniquename;
+
+        /// <summary>
+        /// The caller owns the returned reader and must close it. The command is not disposed here.
+        /// </summary>
+        public static OracleDataReader OraGetReader(OracleConnection ocn, String SqlStatement)
+
+        {
+            OracleCommand comm = new OracleCommand(SqlStatement, ocn);
+            OracleDataReader reader = comm.ExecuteReader();
+            return reader;
+        }
+
+        /// <summary>
+        /// Identifies the connected database. v$database has one row, so a single Read is enough.
+        /// GetString throws if DB_UNIQUE_NAME is NULL.
+        /// </summary>
+        public Ora(OracleConnection ocn)
+        {
+            OracleDataReader rr = OraGetReader(ocn, "select name,dbid,DB_UNIQUE_NAME from v$database");
+            // The return value is not checked. If no row is visible, for example without
+            // privileges on v$database, the Get calls below throw.
+            rr.Read();
+            dbname = rr.GetString(0);
+            // dbid is later used in the SQLite file name and in every per-dbid filter.
+            dbid = rr.GetInt64(1);
+            dbuniquename = rr.GetString(2);
+        }
+
+        /// <summary>
+        /// Writes the identity to the console only. Nothing is written to the log.
+        /// </summary>
+        public void PrintMe()
+        {
+            StringBuilder sb = new StringBuilder();
+
+            sb.AppendLine("dbname is " + this.dbname);
+            sb.AppendLine("dbid is " + this.dbid.ToString());
+            sb.AppendLine("dbuniquename is " + this.dbuniquename);
+            Console.WriteLine(sb.ToString());
+
+        }
+
+    }
+
+}
