@@ -19,7 +19,7 @@ namespace OraGlance.Engine
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         public SQLite mysl;
         public OracleConnection oracleConnection;
-        public OracleInstanceInfo oracleInstance;
+        public Ora oracleInstance;
         /// <summary>
         /// oracleInstance supplies the dbid that tags stored rows and the dbname used in log lines.
         /// </summary>
@@ -27,7 +27,7 @@ namespace OraGlance.Engine
         {
             this.mysl = sl;
             this.oracleConnection = ocn;
-            oracleInstance = new OracleInstanceInfo(ocn);
+            oracleInstance = new Ora(ocn);
 
         }
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Oracle.ManagedDataAccess.Client;
-using OracleInternal.Network;
 using System;
 using System.Data;
 using System.Linq;

@@ -1,0 +1,30 @@
+using OraGlance.Engine;
+using Xunit;
+
+namespace OraGlance.Tests
+{
+    public class CaptureTests
+    {
+        [Fact]
+        public void ACapturePassStoresEveryViewUnderTheDbidAndNoAshSampleTwice()
+        {
+            PerfView pv = StandIn.Open(StandIn.Create());
+            string dbid = pv.oracleInstance.dbid.ToString();
+
+            Threads.Capture(pv);
+
+            foreach (string table in new[] { "gvsysstat", "ash", "gvsqlstats", "gvsqlmonitor", "gvsessionblockers", "gvsql" })
+            {
+                Assert.True(StandIn.Count(pv, "select count(*) from " + table + " where dbid=" + dbid) > 0, table);
+            }
+            Assert.Equal(1, StandIn.Count(pv, "select count(*) from gvsessionblockers where sess_serial$=51 and blocker_sess_serial$=913"));
+            Assert.Equal(1, StandIn.Count(pv, "select count(*) from gvsqlmonitor where px_server$=1 and session_serial$=3301"));
+            long samples = StandIn.Count(pv, "select count(*) from ash where session_serial$ is not null");
+            Assert.Equal(720, samples);
+
+            Threads.Capture(pv);
+
+            Assert.Equal(samples, StandIn.Count(pv, "select count(*) from ash"));
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using Oracle.ManagedDataAccess.Client;
+using OraGlance.Engine;
+using System;
+using System.Data.SQLite;
+using System.IO;
+using static OraGlance.Engine.Helpers;
+
+namespace OraGlance.Tests
+{
+    /// <summary>
+    /// A fresh stand-in database for each test, under a dbid of its own so that each test has its
+    /// own store, opened the way the program's start opens it.
+    /// </summary>
+    static class StandIn
+    {
+        public static string Create()
+        {
+            string connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid() + ".sqlite");
+            OpenConnection(connectionString).Close();
+            Exec(connectionString, "update \"v$database\" set dbid = " + (1 + Math.Abs(Guid.NewGuid().GetHashCode())));
+            return connectionString;
+        }
+
+        public static PerfView Open(string connectionString)
+        {
+            OracleConnection ocn = OpenConnection(connectionString);
+            return new PerfView(OpenStore(new Ora(ocn)), ocn);
+        }
+
+        /// <summary>Changes the stand-in's rows, as the README does with sqlite3.</summary>
+        public static void Exec(string connectionString, string sql)
+        {
+            using (SQLiteConnection db = new SQLiteConnection(connectionString))
+            {
+                db.Open();
+                new SQLiteCommand(sql, db).ExecuteNonQuery();
+            }
+        }
+
+        public static long Count(PerfView pv, string sql)
+        {
+            return Convert.ToInt64(new SQLiteCommand(sql, pv.mysl.m_dbConnection).ExecuteScalar());
+        }
+    }
+}
