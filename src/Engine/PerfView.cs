@@ -100,12 +100,13 @@ from gv$session_blockers
                 String thesql = "select sysdate from gvsessionblockers where dbid=@dbid order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1";
                 SQLiteCommand vcommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
                 vcommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-                vcommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+                vcommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
                 SQLiteDataReader r = vcommand.ExecuteReader();
                 // With no row for this dbid, Read returns false, GetDateTime throws and the catch
                 // returns null.
                 r.Read();
                 DateTime realdate = r.GetDateTime(0);
+                r.Close();
                 // The nearest snapshot must lie within two minutes of target. Otherwise null is
                 // returned, so a sample from another moment is not shown as if it were this one.
                 if ((target - realdate).TotalMinutes > 2 || (realdate - target).TotalMinutes > 2)
@@ -119,7 +120,7 @@ from gv$session_blockers
                 thesql = "select 'inst_id:'||inst_id||' sid:' ||sid|| ' SESSION_SERIAL#:'||SESS_SERIAL$ waiter, wait_event_text waiting_for ,  'inst_id:'||blocker_instance_id||' sid:' ||blocker_sid|| ' SESSION_SERIAL#:'||blocker_SESS_SERIAL$ blocker from gvsessionblockers where dbid=@dbid and sysdate=(select sysdate from gvsessionblockers where dbid=@dbid order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1)";
                 SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
                 mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-                mycommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+                mycommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
                 DataTable dt = new DataTable();
                 SQLiteDataReader dr = mycommand.ExecuteReader();
                 dt.Load(dr);
@@ -149,7 +150,7 @@ from gv$session_blockers
             String thesql = "select 'inst_id:'||inst_id||' sid:' ||sid|| ' SESSION_SERIAL#:'||SESS_SERIAL$ waiter, wait_event_text waiting_for ,  'inst_id:'||blocker_instance_id||' sid:' ||blocker_sid|| ' SESSION_SERIAL#:'||blocker_SESS_SERIAL$ blocker from gvsessionblockers where dbid=@dbid and sysdate=@sysdate";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd H:mm:ss") );
+            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd HH:mm:ss") );
             DataTable dt = new DataTable();
             SQLiteDataReader dr = mycommand.ExecuteReader();
             dt.Load(dr);
@@ -391,7 +392,7 @@ WHERE
             String thesql = "  select sql_id,sql_text,elapsed from gvsqlstats where dbid=@dbid and sysdate=@sysdate";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
             DataTable dt = new DataTable();
             SQLiteDataReader dr = mycommand.ExecuteReader();
             dt.Load(dr);
@@ -404,7 +405,7 @@ WHERE
             String thesql = "select sql_id,sql_text,elapsed from gvsqlstats where dbid=@dbid and sysdate=(select sysdate from gvsqlstats where dbid=@dbid order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1)";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-            mycommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+            mycommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
             DataTable dt = new DataTable();
             SQLiteDataReader dr = mycommand.ExecuteReader();
             dt.Load(dr);
@@ -424,10 +425,11 @@ WHERE
                 String thesql = "select sysdate from gvsqlmonitor where dbid=@dbid order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1";
                 SQLiteCommand vcommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
                 vcommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-                vcommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+                vcommand.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
                 SQLiteDataReader r = vcommand.ExecuteReader();
                 r.Read();
                 DateTime realdate = r.GetDateTime(0);
+                r.Close();
                 if ((target - realdate).TotalMinutes > 2 || (realdate - target).TotalMinutes > 2)
                 {
                     return null;
@@ -451,7 +453,7 @@ from gvsqlmonitor where dbid=@dbid and sysdate=@realdate
 group by sql_id";
                 SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
                 mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-                mycommand.Parameters.AddWithValue("@realdate", realdate.ToString("yyyy-MM-dd H:mm:ss"));
+                mycommand.Parameters.AddWithValue("@realdate", realdate.ToString("yyyy-MM-dd HH:mm:ss"));
                 DataTable dt = new DataTable();
                 SQLiteDataReader dr = mycommand.ExecuteReader();
                 dt.Load(dr);
@@ -489,7 +491,7 @@ from gvsqlmonitor where dbid=@dbid and sysdate=@sysdate
 group by sql_id";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@dbid", oracleInstance.dbid);
-            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+            mycommand.Parameters.AddWithValue("@sysdate", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
             DataTable dt = new DataTable();
             SQLiteDataReader dr = mycommand.ExecuteReader();
             dt.Load(dr);

@@ -46,7 +46,7 @@ namespace OraGlance.Engine
             sc1.Parameters.AddWithValue("@dbid", dbid);
             // The target is sent as text and parsed by strftime, so this format has to match how
             // sysdate is stored or the nearest-snapshot ordering goes wrong.
-            sc1.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+            sc1.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
             var t1 = sc1.ExecuteReader();
             DataTable sourceTable1 = new DataTable();
             sourceTable1.Load(t1);

@@ -78,8 +78,9 @@ namespace OraGlance.Storage
             // dbid is a long formatted into the SQL text, so only digits and a sign can appear in
             // the query.
             qry = new SQLiteCommand(@"select max(sysdate) from gvsqlmonitor where dbid=" + dbid.ToString(), m_dbConnection);
-            // The reader is never closed or disposed. It stays open until it is garbage collected.
-            SQLiteDataReader reader = qry.ExecuteReader();
+            // The reader is disposed after the try, so the store's lock is not held until it is
+            // garbage collected.
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
                 // max() over zero rows still returns one row holding NULL. GetDateTime then
@@ -105,7 +106,7 @@ namespace OraGlance.Storage
         {
             SQLiteCommand qry;
             qry = new SQLiteCommand(@"select max(sysdate) from gvsessionblockers where dbid=" + dbid.ToString(), m_dbConnection);
-            SQLiteDataReader reader = qry.ExecuteReader();
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
                 if (reader.Read()) return (DateTime)reader.GetDateTime(0);
@@ -124,7 +125,7 @@ namespace OraGlance.Storage
         {
             SQLiteCommand qry;
             qry = new SQLiteCommand(@"select max(sysdate) from gvsysstat where dbid=" + dbid.ToString(), m_dbConnection);
-            SQLiteDataReader reader = qry.ExecuteReader();
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
                 if (reader.Read()) return (DateTime)reader.GetDateTime(0);
@@ -143,7 +144,7 @@ namespace OraGlance.Storage
         {
             SQLiteCommand qry;
             qry = new SQLiteCommand(@"select max(sysdate) from gvsqlstats where dbid=" + dbid.ToString(), m_dbConnection);
-            SQLiteDataReader reader = qry.ExecuteReader();
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
                 if (reader.Read()) return (DateTime)reader.GetDateTime(0);
@@ -163,7 +164,7 @@ namespace OraGlance.Storage
         {
             SQLiteCommand qry;
             qry = new SQLiteCommand(@"select max(sample_time) from ash where dbid=" + dbid.ToString(), m_dbConnection);
-            SQLiteDataReader reader = qry.ExecuteReader();
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
                 if (reader.Read()) return (DateTime)reader.GetDateTime(0);
@@ -192,13 +193,12 @@ select sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from 
 order by abs(strftime('%s',@mydate) - strftime('%s', sysdate))
 limit 1) where date1<=30", m_dbConnection);
             qry.Parameters.AddWithValue("@dbid", dbid);
-            // The 'H' format gives an hour without a leading zero, e.g. "2024-01-05 9:05:00".
-            // SQLite's strftime only parses two-digit hours, so for hours 0 to 9 it yields NULL.
-            // The gap is then NULL, the filter drops the row, and the result is DateTime(0).
-            qry.Parameters.AddWithValue("@mydate", target.ToString("yyyy-MM-dd H:mm:ss"));
-            SQLiteDataReader reader = qry.ExecuteReader();
+            // The 'HH' format keeps the hour's leading zero, as in the stored "2024-01-05 09:05:00":
+            // SQLite's strftime only parses two-digit hours.
+            qry.Parameters.AddWithValue("@mydate", target.ToString("yyyy-MM-dd HH:mm:ss"));
             // Unlike the LastDate methods, there is no try/catch here, so read or parse errors
             // propagate to the caller.
+            using (SQLiteDataReader reader = qry.ExecuteReader())
             if (reader.Read()) return reader.GetDateTime(0);
             return new DateTime(0);
         }

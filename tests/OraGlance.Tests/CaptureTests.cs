@@ -1,4 +1,5 @@
 using OraGlance.Engine;
+using System;
 using Xunit;
 
 namespace OraGlance.Tests
@@ -25,6 +26,28 @@ namespace OraGlance.Tests
             Threads.Capture(pv);
 
             Assert.Equal(samples, StandIn.Count(pv, "select count(*) from ash"));
+        }
+
+        [Fact]
+        public void ACapturePassStoresWhileTheWindowHasReadTheStore()
+        {
+            string connectionString = StandIn.Create();
+            PerfView window = StandIn.Open(connectionString), capture = StandIn.Open(connectionString);
+            Threads.Capture(capture);
+            long dbid = window.oracleInstance.dbid;
+
+            DateTime last = window.mysl.GetSysstatLastDate(dbid);
+            window.mysl.GetAshLastDate(dbid);
+            window.mysl.GetSqlMonitorLastDate(dbid);
+            window.mysl.GetSessionBlockersLastDate(dbid);
+            window.mysl.GetSqLStatsLastDate(dbid);
+            window.mysl.CheckTimeAvai(last, dbid);
+            window.GetSB(last);
+            window.GetMonitor(last);
+            Threads.Capture(capture);
+
+            Assert.Equal(2 * 56, StandIn.Count(window, "select count(*) from gvsysstat"));
+            Assert.Equal(2 * 3, StandIn.Count(window, "select count(*) from gvsql"));
         }
     }
 }

@@ -1,6 +1,7 @@
 using Oracle.ManagedDataAccess.Client;
 using OraGlance.Engine;
 using System;
+using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using static OraGlance.Engine.Helpers;
@@ -35,6 +36,15 @@ namespace OraGlance.Tests
                 db.Open();
                 new SQLiteCommand(sql, db).ExecuteNonQuery();
             }
+        }
+
+        /// <summary>Fills the store the way a capture does, through PerfView.SaveData.</summary>
+        public static void Put(PerfView pv, string table, string columns, params object[][] rows)
+        {
+            DataTable dt = new DataTable();
+            foreach (string column in columns.Split(',')) dt.Columns.Add(column, typeof(object));
+            foreach (object[] row in rows) dt.Rows.Add(row);
+            pv.SaveData(dt, table);
         }
 
         public static long Count(PerfView pv, string sql)
