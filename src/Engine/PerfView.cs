@@ -770,6 +770,8 @@ group by sql_id";
                  AND s.snap_id = SQL.snap_id
                  AND sql_id = :sqlid)
 ORDER BY source, begin_time DESC", oracleConnection);
+            // :sqlid stands four times and one parameter serves them all, so bind by name.
+            command.BindByName = true;
             command.Parameters.Add(new OracleParameter("sqlid", OracleDbType.Varchar2));
             command.Parameters["sqlid"].Value = sqlid;
             
@@ -892,10 +894,10 @@ END;";
                 numLines = Convert.ToInt32(myCommand.Parameters["numLines"].Value.ToString());
             }
            
-            // Environment.NewLine is "\r\n" on Windows, so the separators added above are removed
-            // and the lines come back joined into one string. On success that string is just the
-            // task name.
-            return text.Replace(Environment.NewLine, "");
+            // The "\r\n" separators added above are removed, whatever Environment.NewLine is, and
+            // the lines come back joined into one string. On success that string is just the task
+            // name.
+            return text.Replace("\r\n", "");
         }
 
         public string GetTuningReport(String taskname)

@@ -7,7 +7,7 @@ namespace OraGlance.Forms
 {
     /// <summary>
     /// The main window of one monitored database: a panel per question, each filled from one
-    /// PerfView call, live or at a chosen time.
+    /// PerfView call, live or at a chosen time. Double-clicking a statement opens its SqlForm.
     /// </summary>
     public class MainForm : Form
     {
@@ -35,6 +35,10 @@ namespace OraGlance.Forms
             blockers = Panel("Blocking sessions", 1, 2);
             expensive = Panel("Most expensive SQL", 0, 3);
             rates = Panel("System rates per second", 1, 3);
+            foreach (DataGridView grid in new[] { topSql, monitor, expensive })
+            {
+                grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) new SqlForm(pv, grid.Rows[e.RowIndex].Cells["sql_id"].Value.ToString()).Show(); };
+            }
 
             Button show = new Button { Text = "Show time", AutoSize = true };
             show.Click += (s, e) => ShowTime(picker.Value);

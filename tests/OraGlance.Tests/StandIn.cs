@@ -18,7 +18,8 @@ namespace OraGlance.Tests
         {
             string connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid() + ".sqlite");
             OpenConnection(connectionString).Close();
-            Exec(connectionString, "update \"v$database\" set dbid = " + (1 + Math.Abs(Guid.NewGuid().GetHashCode())));
+            long dbid = 1 + Math.Abs(Guid.NewGuid().GetHashCode());
+            Exec(connectionString, "update \"v$database\" set dbid = " + dbid + "; update dba_hist_sqltext set dbid = " + dbid + "; update dba_hist_sqlstat set dbid = " + dbid);
             return connectionString;
         }
 
