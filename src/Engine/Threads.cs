@@ -1,6 +1,7 @@
 using NLog;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Data.SQLite;
 using System.Threading;
 using static OraGlance.Engine.Helpers;
 
@@ -31,7 +32,8 @@ namespace OraGlance.Engine
         }
 
         /// <summary>
-        /// One pass over the performance views into the store. A pass that throws is logged.
+        /// One pass over the performance views into the store. A pass that throws is logged, and
+        /// the insert that it left open is rolled back, so that the next pass can store.
         /// </summary>
         public static void Capture(PerfView pv)
         {
@@ -47,6 +49,10 @@ namespace OraGlance.Engine
             catch (Exception ex)
             {
                 logger.Error(ex, "capture pass failed");
+                if (!pv.mysl.m_dbConnection.AutoCommit)
+                {
+                    new SQLiteCommand("rollback", pv.mysl.m_dbConnection).ExecuteNonQuery();
+                }
             }
         }
     }

@@ -44,8 +44,10 @@ namespace OraGlance.Forms
             show.Click += (s, e) => ShowTime(picker.Value);
             Button back = new Button { Text = "Live", AutoSize = true };
             back.Click += (s, e) => ShowLive();
+            Button reset = new Button { Text = "Reset store", AutoSize = true };
+            reset.Click += (s, e) => ResetStore();
             FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            bar.Controls.AddRange(new Control[] { picker, show, back, status });
+            bar.Controls.AddRange(new Control[] { picker, show, back, reset, status });
             Controls.Add(panels);
             Controls.Add(bar);
 
@@ -115,6 +117,20 @@ namespace OraGlance.Forms
             Fill(blockers, pv.GetSB(target));
             Fill(expensive, pv.GetExpensiveStats(target));
             Fill(rates, Rates(target));
+        }
+
+        /// <summary>
+        /// Empties the captured history of this database once the user confirms; the capture
+        /// goes on filling the new tables.
+        /// </summary>
+        private void ResetStore()
+        {
+            if (MessageBox.Show(this, "Empty the captured history of " + pv.oracleInstance.dbname + "?", "Reset store", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
+            {
+                pv.mysl.DropBaseTable();
+                pv.mysl.CreateBaseTable();
+                ShowLive();
+            }
         }
 
         /// <summary>

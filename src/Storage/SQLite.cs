@@ -47,8 +47,9 @@ namespace OraGlance.Storage
 
         /// <summary>
         /// Drops the tables inside one explicit transaction opened with "begin" and closed with
-        /// "end". If any drop fails, for example because the table does not exist, the exception
-        /// escapes before "end" runs. The transaction is then left open on this connection.
+        /// "end". If any drop fails, for example because a table of CreateBaseTable does not
+        /// exist, the exception escapes before "end" runs. The transaction is then left open on
+        /// this connection.
         /// </summary>
         public void DropBaseTable()
         {
@@ -60,10 +61,10 @@ namespace OraGlance.Storage
             Console.WriteLine("drop table gvsql");
             new SQLiteCommand("drop table gvsqlmonitor", m_dbConnection).ExecuteNonQuery();
             new SQLiteCommand("drop table gvsysstat", m_dbConnection).ExecuteNonQuery();
-            // gvsessionblockers and gvsqlstats are not in this drop list, so they survive a drop
-            // followed by a recreate. In that case CreateBaseTable will fail on them because they
-            // already exist.
-            new SQLiteCommand("drop table gvsysstatold", m_dbConnection).ExecuteNonQuery();
+            new SQLiteCommand("drop table gvsessionblockers", m_dbConnection).ExecuteNonQuery();
+            new SQLiteCommand("drop table gvsqlstats", m_dbConnection).ExecuteNonQuery();
+            // Nothing here creates gvsysstatold, so it is dropped only where it exists.
+            new SQLiteCommand("drop table if exists gvsysstatold", m_dbConnection).ExecuteNonQuery();
             new SQLiteCommand("end", m_dbConnection).ExecuteNonQuery();
 
         }
@@ -228,7 +229,7 @@ limit 1) where date1<=30", m_dbConnection);
 
         /// <summary>
         /// This table is created by none of the code in this class. It is only dropped, in
-        /// DropBaseTable. That drop fails if the table was never created elsewhere.
+        /// DropBaseTable, where it exists.
         /// </summary>
         public readonly string gvsysstatold = @"create table gvsysstatold(
 DBID             NUMBER,

@@ -49,5 +49,26 @@ namespace OraGlance.Tests
             Assert.Equal(2 * 56, StandIn.Count(window, "select count(*) from gvsysstat"));
             Assert.Equal(2 * 3, StandIn.Count(window, "select count(*) from gvsql"));
         }
+
+        [Fact]
+        public void TheResetEmptiesEveryTableAndTheCaptureStoresAgainAfterAPassThatFailedOnIt()
+        {
+            string connectionString = StandIn.Create();
+            PerfView window = StandIn.Open(connectionString), capture = StandIn.Open(connectionString);
+            Threads.Capture(capture);
+
+            window.mysl.DropBaseTable();
+            Threads.Capture(capture);
+            window.mysl.CreateBaseTable();
+
+            foreach (string table in new[] { "ash", "dblist", "gvsql", "gvsqlmonitor", "gvsysstat", "gvsqlstats", "gvsessionblockers" })
+            {
+                Assert.Equal(0, StandIn.Count(window, "select count(*) from " + table));
+            }
+            Threads.Capture(capture);
+            Assert.Equal(56, StandIn.Count(window, "select count(*) from gvsysstat"));
+            Assert.Equal(720, StandIn.Count(window, "select count(*) from ash"));
+            Assert.Equal(3, StandIn.Count(window, "select count(*) from gvsqlstats"));
+        }
     }
 }
