@@ -131,7 +131,8 @@ namespace Oracle.ManagedDataAccess.Client
                 }
                 else if (word == "SYSDATE")
                 {
-                    bool column = (near(i, -1) == "," || near(i, -1) == "SELECT") && (near(i, 1) == "," || near(i, 1) == "FROM");
+                    string before = near(i, -1), after = near(i, 1);
+                    bool column = (before == "," || before == "SELECT") && (after == "," || after == "FROM");
                     sql.Append(column ? now + " AS SYSDATE" : now);
                 }
                 else if (word == "WHERE" && near(i, 1) == "ROWNUM")

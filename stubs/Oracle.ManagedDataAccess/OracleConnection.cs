@@ -65,6 +65,9 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static bool IsNumber(object x) => x is long || x is double;
 
+        // Oracle's date format elements and .NET's.
+        private static readonly Dictionary<string, string> DateFormats = new Dictionary<string, string> { { "YYYY", "yyyy" }, { "MM", "MM" }, { "DD", "dd" }, { "HH24", "HH" }, { "MI", "mm" }, { "SS", "ss" } };
+
         // to_char(value) and to_char(date, 'YYYY-MM-DD hh24:mi:ss').
         private static object ToChar(object[] a)
         {
@@ -72,7 +75,7 @@ namespace Oracle.ManagedDataAccess.Client
             {
                 return a[0] is DBNull ? a[0] : Convert.ToString(a[0], CultureInfo.InvariantCulture);
             }
-            string format = Regex.Replace((string)a[1], "YYYY|MM|DD|HH24|MI|SS", m => new Dictionary<string, string> { { "YYYY", "yyyy" }, { "MM", "MM" }, { "DD", "dd" }, { "HH24", "HH" }, { "MI", "mm" }, { "SS", "ss" } }[m.Value.ToUpperInvariant()], RegexOptions.IgnoreCase);
+            string format = Regex.Replace((string)a[1], "YYYY|MM|DD|HH24|MI|SS", m => DateFormats[m.Value.ToUpperInvariant()], RegexOptions.IgnoreCase);
             return DateTime.Parse(Convert.ToString(a[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture).ToString(format, CultureInfo.InvariantCulture);
         }
 
