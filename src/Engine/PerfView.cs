@@ -42,10 +42,20 @@ namespace OraGlance.Engine
             Console.WriteLine(thesql);
             SQLiteCommand mycommand = new SQLiteCommand("begin", mysl.m_dbConnection);
             mycommand.ExecuteNonQuery();
-            mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
-            ExecuteSQL(dt, mycommand);
-            mycommand = new SQLiteCommand("end", mysl.m_dbConnection);
-            mycommand.ExecuteNonQuery();
+            try
+            {
+                mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
+                ExecuteSQL(dt, mycommand);
+                mycommand = new SQLiteCommand("end", mysl.m_dbConnection);
+                mycommand.ExecuteNonQuery();
+            }
+            catch
+            {
+                // A failed insert is rolled back, so the sample stores nothing and the next "begin"
+                // opens a transaction of its own.
+                new SQLiteCommand("rollback", mysl.m_dbConnection).ExecuteNonQuery();
+                throw;
+            }
         }
 
 
@@ -339,9 +349,10 @@ WHERE
  PGA_ALLOCATED                  ,
  TEMP_SPACE_ALLOCATED            from gv$active_session_history where sample_time >:date1 ";
             OracleCommand command = new OracleCommand(thesql, oracleConnection);
-            // The parameter is unnamed and is bound by position to :date1.
+            // The parameter is unnamed and is bound by position to :date1. It is a TimeStamp, as
+            // sample_time is, so the stored sample's fraction of a second is kept.
             OracleParameter target = new OracleParameter();
-            target.OracleDbType = OracleDbType.Date;
+            target.OracleDbType = OracleDbType.TimeStamp;
             command.Parameters.Add(target);
             target.Value = lastdate;
             OracleDataReader reader = command.ExecuteReader();
@@ -459,8 +470,9 @@ group by sql_id";
                 dt.Load(dr);
                 return dt;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Info("error in GetMonitor(DateTime target) " + ex.Message + " " + ex.StackTrace);
                 return null;
             }
             
@@ -529,7 +541,7 @@ group by sql_id";
             // sql_id, so the shares need not add up to 100. Statements at 1 percent or less are
             // dropped. plan_hash, event and operation are bare columns, each taken from one of the
             // group's rows.
-            String thesql = "select sql_id,sql_plan_hash_value plan_hash,(case when event is null then 'ON CPU' ELSE event end) event,sql_plan_operation operation,count(*)*100/(select count(*) from ash  where sample_time between @date1 and @date2) active_percent  from ash  where sample_time between @date1 and @date2 and sql_id is not null group by sql_id having active_percent>1 order by active_percent desc";
+            String thesql = "select sql_id,sql_plan_hash_value plan_hash,(case when event is null then 'ON CPU' ELSE event end) event,sql_plan_operation operation,count(*)*100/(select count(*) from ash  where dbid=@dbid and sample_time between @date1 and @date2) active_percent  from ash  where dbid=@dbid and sample_time between @date1 and @date2 and sql_id is not null group by sql_id having active_percent>1 order by active_percent desc";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@date1", target.AddMinutes(-1));
             mycommand.Parameters.AddWithValue("@date2", target);
@@ -546,7 +558,7 @@ group by sql_id";
             DateTime lastdate = mysl.GetAshLastDate(oracleInstance.dbid);
             Console.WriteLine("GetSessionEvent date is " + lastdate.ToString());
             // Same as GetSessionEvent(target), ending at the newest stored sample.
-            String thesql = "select sql_id,sql_plan_hash_value plan_hash,(case when event is null then 'ON CPU' ELSE event end) event,sql_plan_operation operation,count(*)*100/(select count(*) from ash  where sample_time between @date1 and @date2) active_percent  from ash  where sample_time between @date1 and @date2 and sql_id is not null group by sql_id having active_percent>1 order by active_percent desc";
+            String thesql = "select sql_id,sql_plan_hash_value plan_hash,(case when event is null then 'ON CPU' ELSE event end) event,sql_plan_operation operation,count(*)*100/(select count(*) from ash  where dbid=@dbid and sample_time between @date1 and @date2) active_percent  from ash  where dbid=@dbid and sample_time between @date1 and @date2 and sql_id is not null group by sql_id having active_percent>1 order by active_percent desc";
             SQLiteCommand mycommand = new SQLiteCommand(thesql, mysl.m_dbConnection);
             mycommand.Parameters.AddWithValue("@date1", lastdate.AddMinutes(-1));
             mycommand.Parameters.AddWithValue("@date2", lastdate);

@@ -39,12 +39,11 @@ namespace OraGlance.Engine
         Tparse = myround((decimal)(ms1.Tparse - ms2.Tparse) / v_sampl_time);
         Hparse = myround((decimal)(ms1.Hparse - ms2.Hparse) / v_sampl_time);
         PhyWIO = myround((decimal)(ms1.PhyWIO - ms2.PhyWIO) / v_sampl_time);
-        // The long division truncates to whole MB before dividing by time, so 3,000,000 bytes over
-        // 10 s gives 2 MB, then 0.2 MB/s.
-        PhyWMB = myround((decimal)((ms1.PhyWMB - ms2.PhyWMB) / 1048576) / v_sampl_time);
+        // Bytes are turned into MB as decimals, so 3,000,000 bytes over 10 s gives 0.3 MB/s.
+        PhyWMB = myround((decimal)(ms1.PhyWMB - ms2.PhyWMB) / 1048576 / v_sampl_time);
         PhyRIO = myround((decimal)(ms1.PhyRIO - ms2.PhyRIO) / v_sampl_time);
-        PhyRMB = myround((decimal)((ms1.PhyRMB - ms2.PhyRMB) / 1048576) / v_sampl_time);
-        RedoMB = myround((decimal)((ms1.RedoMB - ms2.RedoMB) / 1048576) / v_sampl_time);
+        PhyRMB = myround((decimal)(ms1.PhyRMB - ms2.PhyRMB) / 1048576 / v_sampl_time);
+        RedoMB = myround((decimal)(ms1.RedoMB - ms2.RedoMB) / 1048576 / v_sampl_time);
         Ccommit = myround((decimal)(ms1.Ccommit - ms2.Ccommit) / v_sampl_time);
     }
 }

@@ -1,7 +1,6 @@
 using NLog;
 using Oracle.ManagedDataAccess.Client;
 using System;
-using System.Data.SQLite;
 using System.Threading;
 using static OraGlance.Engine.Helpers;
 
@@ -33,7 +32,7 @@ namespace OraGlance.Engine
 
         /// <summary>
         /// One pass over the performance views into the store. A pass that throws is logged, and
-        /// the insert that it left open is rolled back, so that the next pass can store.
+        /// the next pass stores again, as SaveData has rolled back the insert that failed.
         /// </summary>
         public static void Capture(PerfView pv)
         {
@@ -49,10 +48,6 @@ namespace OraGlance.Engine
             catch (Exception ex)
             {
                 logger.Error(ex, "capture pass failed");
-                if (!pv.mysl.m_dbConnection.AutoCommit)
-                {
-                    new SQLiteCommand("rollback", pv.mysl.m_dbConnection).ExecuteNonQuery();
-                }
             }
         }
     }

@@ -555,57 +555,63 @@ DB_UNIQUE_NAME VARCHAR2(999)
 
         /// <summary>
         /// Creates every table and index inside one begin/end transaction. If any object already
-        /// exists, the statement fails, so this is meant for a fresh file only.
+        /// exists, the statement fails and nothing is created, so this is meant for a fresh file
+        /// only.
         /// </summary>
         public void CreateBaseTable()
         {
             // The explicit "begin" groups all the DDL so it commits once at "end".
             new SQLiteCommand("begin", m_dbConnection).ExecuteNonQuery();
-            SQLiteCommand commi = new SQLiteCommand(this.ashtable, m_dbConnection);
-            // ExecuteNonQueryAsync returns a Task that is never awaited, so any failure is
-            // unobserved. The SQLite provider runs these synchronously, so order is still
-            // preserved. However, an error such as "table already exists" is lost instead of
-            // thrown.
-            commi.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table ASH ");
-            SQLiteCommand commi32 = new SQLiteCommand(this.dbtable, m_dbConnection);
-            commi32.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table DBLIST ");
-            SQLiteCommand commi31 = new SQLiteCommand(this.gvsqltable, m_dbConnection);
-            commi31.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table gv$sql ");
-            SQLiteCommand commi30 = new SQLiteCommand(this.gvsqlmonitor, m_dbConnection);
-            commi30.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table gv$sql_monitor ");
-            SQLiteCommand commi29 = new SQLiteCommand(this.gvsysstat, m_dbConnection);
-            commi29.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table gv$sysstat ");
-            // Each index is issued after its table. Moving an index statement above its create
-            // table would fail, because the table would not yet exist.
-            SQLiteCommand commi5 = new SQLiteCommand(this.gvsysstat_idx_1, m_dbConnection);
-            commi5.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created index gvsysstat_idx_1 ");
-            SQLiteCommand commi4 = new SQLiteCommand(this.gvsqlmonitor_idx_1, m_dbConnection);
-            commi4.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created index gvsqlmonitor_idx_1 ");
-            SQLiteCommand commi3 = new SQLiteCommand(this.ash_idx_1, m_dbConnection);
-            commi3.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created index ash_idx_1 ");
-            SQLiteCommand commi2 = new SQLiteCommand(this.gvsqlstats, m_dbConnection);
-            commi2.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table gv$sqlstats ");
-            SQLiteCommand commi1 = new SQLiteCommand(this.gvsqlstats_idx_1, m_dbConnection);
-            commi1.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created index gvsqlstats_idx_1 ");
-            SQLiteCommand commi1a = new SQLiteCommand(this.gvsessionblockers, m_dbConnection);
-            commi1a.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created table gvsessionblockers ");
-            SQLiteCommand commi1b = new SQLiteCommand(this.gvsessionblockers_idx_1, m_dbConnection);
-            commi1b.ExecuteNonQueryAsync();
-            logger.Info("sqlite: created index gvsessionblockers_idx_1 ");
-            // "end" commits everything created since "begin". It is the only statement here whose
-            // failure surfaces, because it is not asynchronous.
-            new SQLiteCommand("end", m_dbConnection).ExecuteNonQuery();
+            try
+            {
+                // Each statement runs at once, so an error such as "table already exists" is thrown
+                // here and the tables created before it are rolled back.
+                SQLiteCommand commi = new SQLiteCommand(this.ashtable, m_dbConnection);
+                commi.ExecuteNonQuery();
+                logger.Info("sqlite: created table ASH ");
+                SQLiteCommand commi32 = new SQLiteCommand(this.dbtable, m_dbConnection);
+                commi32.ExecuteNonQuery();
+                logger.Info("sqlite: created table DBLIST ");
+                SQLiteCommand commi31 = new SQLiteCommand(this.gvsqltable, m_dbConnection);
+                commi31.ExecuteNonQuery();
+                logger.Info("sqlite: created table gv$sql ");
+                SQLiteCommand commi30 = new SQLiteCommand(this.gvsqlmonitor, m_dbConnection);
+                commi30.ExecuteNonQuery();
+                logger.Info("sqlite: created table gv$sql_monitor ");
+                SQLiteCommand commi29 = new SQLiteCommand(this.gvsysstat, m_dbConnection);
+                commi29.ExecuteNonQuery();
+                logger.Info("sqlite: created table gv$sysstat ");
+                // Each index is issued after its table. Moving an index statement above its create
+                // table would fail, because the table would not yet exist.
+                SQLiteCommand commi5 = new SQLiteCommand(this.gvsysstat_idx_1, m_dbConnection);
+                commi5.ExecuteNonQuery();
+                logger.Info("sqlite: created index gvsysstat_idx_1 ");
+                SQLiteCommand commi4 = new SQLiteCommand(this.gvsqlmonitor_idx_1, m_dbConnection);
+                commi4.ExecuteNonQuery();
+                logger.Info("sqlite: created index gvsqlmonitor_idx_1 ");
+                SQLiteCommand commi3 = new SQLiteCommand(this.ash_idx_1, m_dbConnection);
+                commi3.ExecuteNonQuery();
+                logger.Info("sqlite: created index ash_idx_1 ");
+                SQLiteCommand commi2 = new SQLiteCommand(this.gvsqlstats, m_dbConnection);
+                commi2.ExecuteNonQuery();
+                logger.Info("sqlite: created table gv$sqlstats ");
+                SQLiteCommand commi1 = new SQLiteCommand(this.gvsqlstats_idx_1, m_dbConnection);
+                commi1.ExecuteNonQuery();
+                logger.Info("sqlite: created index gvsqlstats_idx_1 ");
+                SQLiteCommand commi1a = new SQLiteCommand(this.gvsessionblockers, m_dbConnection);
+                commi1a.ExecuteNonQuery();
+                logger.Info("sqlite: created table gvsessionblockers ");
+                SQLiteCommand commi1b = new SQLiteCommand(this.gvsessionblockers_idx_1, m_dbConnection);
+                commi1b.ExecuteNonQuery();
+                logger.Info("sqlite: created index gvsessionblockers_idx_1 ");
+                // "end" commits everything created since "begin".
+                new SQLiteCommand("end", m_dbConnection).ExecuteNonQuery();
+            }
+            catch
+            {
+                new SQLiteCommand("rollback", m_dbConnection).ExecuteNonQuery();
+                throw;
+            }
         }
 
 

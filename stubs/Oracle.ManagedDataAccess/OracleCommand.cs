@@ -122,7 +122,10 @@ namespace Oracle.ManagedDataAccess.Client
                 string word = t[i].ToUpperInvariant();
                 if (word[0] == ':')
                 {
-                    command.Parameters.AddWithValue("@p" + command.Parameters.Count, binds[command.Parameters.Count].Value ?? DBNull.Value);
+                    // An Oracle DATE holds whole seconds, so a DateTime bound as OracleDbType.Date loses its fraction.
+                    OracleParameter bind = binds[command.Parameters.Count];
+                    object value = bind.OracleDbType == OracleDbType.Date && bind.Value is DateTime date ? date.AddTicks(-(date.Ticks % TimeSpan.TicksPerSecond)) : bind.Value;
+                    command.Parameters.AddWithValue("@p" + command.Parameters.Count, value ?? DBNull.Value);
                     sql.Append("@p" + (command.Parameters.Count - 1));
                 }
                 else if (word[0] != '\'' && word[0] != '"' && word.Contains("#"))

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Oracle.ManagedDataAccess.Client
 {
-    public enum OracleDbType { Date, Int32, Int64, Varchar2 }
+    public enum OracleDbType { Date, Int32, Int64, TimeStamp, Varchar2 }
 
     public enum OracleCollectionType { None, PLSQLAssociativeArray }
 

@@ -23,7 +23,8 @@ insert into "gv$osstat" select i.inst_id, o.column1, o.column2 from "gv$instance
 insert into "gv$dlm_misc" select inst_id, 'gcs msgs received', 400000 from "gv$instance"
   union all select inst_id, 'ges msgs received', 90000 from "gv$instance";
 
--- One ASH sample a second for each active session over the last three minutes.
+-- One ASH sample a second for each active session over the last three minutes; sample_time is a
+-- TIMESTAMP with milliseconds, and each instance samples at a fraction of the second of its own.
 with recursive n(k) as (select 1 union all select k + 1 from n where k < 180),
 s(inst_id, sid, serial, sql_id, plan, operation, opname, event, wait_class) as (values
   (1, 101, 4021, '7h35uxf5uhmm1', 1234567, 'TABLE ACCESS', 'SELECT', 'db file sequential read', 'User I/O'),
@@ -33,7 +34,7 @@ s(inst_id, sid, serial, sql_id, plan, operation, opname, event, wait_class) as (
 insert into "gv$active_session_history" (inst_id, sample_id, sample_time, is_awr_sample, session_id, "session_serial#",
   session_type, user_id, sql_id, sql_plan_hash_value, sql_plan_operation, sql_opname, event, wait_class, session_state,
   program, module, machine)
-select s.inst_id, 50000 + n.k, strftime('%Y-%m-%d %H:%M:%S', 'now', 'localtime', (n.k - 181) || ' seconds'), 'N', s.sid,
+select s.inst_id, 50000 + n.k, strftime('%Y-%m-%d %H:%M:%S', 'now', 'localtime', (n.k - 181) || ' seconds') || '.' || s.inst_id || '25', 'N', s.sid,
   s.serial, 'FOREGROUND', 105, s.sql_id, s.plan, s.operation, s.opname, s.event, s.wait_class,
   case when s.event is null then 'ON CPU' else 'WAITING' end, 'JDBC Thin Client', 'orders-service', 'app01'
 from n, s;

@@ -1,5 +1,6 @@
 using OraGlance.Engine;
 using System;
+using System.Data.SQLite;
 using Xunit;
 
 namespace OraGlance.Tests
@@ -51,7 +52,7 @@ namespace OraGlance.Tests
         }
 
         [Fact]
-        public void TheResetEmptiesEveryTableAndTheCaptureStoresAgainAfterAPassThatFailedOnIt()
+        public void TheResetEmptiesEveryTableAndTheCaptureStoresAgainAfterAFailedPassOrAFailedCreate()
         {
             string connectionString = StandIn.Create();
             PerfView window = StandIn.Open(connectionString), capture = StandIn.Open(connectionString);
@@ -69,6 +70,10 @@ namespace OraGlance.Tests
             Assert.Equal(56, StandIn.Count(window, "select count(*) from gvsysstat"));
             Assert.Equal(720, StandIn.Count(window, "select count(*) from ash"));
             Assert.Equal(3, StandIn.Count(window, "select count(*) from gvsqlstats"));
+
+            Assert.ThrowsAny<SQLiteException>(() => window.mysl.CreateBaseTable());
+            Threads.Capture(window);
+            Assert.Equal(2 * 56, StandIn.Count(window, "select count(*) from gvsysstat"));
         }
     }
 }

@@ -137,7 +137,7 @@ namespace OraGlance.Tests
             Assert.Equal(2100, later.TotExec);
             Assert.Equal(10m, rates.TotExec);
             Assert.Equal(0.6m, rates.Ccommit);
-            Assert.Equal(0.2m, rates.PhyRMB);
+            Assert.Equal(0.3m, rates.PhyRMB);
             Assert.Equal(0m, new SnapDiff(later, later).TotExec);
         }
     }
