@@ -1,14 +1,5 @@
 using System;
-using System.Windows.Forms;
 using Oracle.ManagedDataAccess.Client;
-using System.Data;
-using static OraGlance.Engine.Helpers;
-using static OraGlance.Engine.Threads;
-using OraGlance.Forms;
-using System.Linq;
-using Newtonsoft.Json.Linq;
-using System.Windows.Forms.DataVisualization.Charting;
-using Oracle.ManagedDataAccess.Types;
 using System.Text;
 
 namespace OraGlance.Engine

@@ -1,8 +1,5 @@
-using Newtonsoft.Json;
-using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Data;
-using System.Linq;
 
 namespace OraGlance.Engine
 {

@@ -1,8 +1,6 @@
 using OraGlance.Engine;
 using System;
 using System.Data.SQLite;
-using System.Windows.Forms;
-using static OraGlance.Engine.Helpers;
 
 namespace OraGlance.Storage
 {
