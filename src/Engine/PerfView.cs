@@ -59,9 +59,9 @@ namespace OraGlance.Engine
         }
 
 
-        public void SaveSystat()
+        public void SaveSysstat()
         {
-            DataTable dt = GetSystat();
+            DataTable dt = GetSysstat();
             logger.Info("db " + oracleInstance.dbname + ":" + oracleInstance.dbid + " gv$sysstat loaded into sqlite : " + dt.Rows.Count + " rows");
             SaveData(dt, "gvsysstat");
         }
@@ -166,7 +166,7 @@ from gv$session_blockers
             dt.Load(dr);
             return dt;
         }
-        public DataTable GetSystat()
+        public DataTable GetSysstat()
         {
             // Each branch yields instance number, instance name, statistic name, value and
             // SYSDATE. SYSDATE is evaluated once per statement, so all rows of a pass share one
@@ -247,7 +247,7 @@ WHERE
 
         }
 
-        public DataTable GetAsh1()
+        public DataTable GetAsh()
         {
             DateTime lastdate = mysl.GetAshLastDate(oracleInstance.dbid);
             Console.WriteLine("lastdate is " + lastdate.ToString());
@@ -396,7 +396,7 @@ WHERE
         public DataTable GetExpensiveStats()
         {
             // Takes the newest snapshot with no age limit, unlike GetSB() and GetMonitor().
-            DateTime lastdate = mysl.GetSqLStatsLastDate(oracleInstance.dbid);
+            DateTime lastdate = mysl.GetSqlStatsLastDate(oracleInstance.dbid);
             Console.WriteLine("GetExpensiveStats date is " + lastdate.ToString());
 
 
@@ -970,7 +970,7 @@ END;";
         }
         public void SaveGAsh()
         {
-            DataTable dt = GetAsh1();
+            DataTable dt = GetAsh();
             logger.Info("db "+oracleInstance.dbname+":"+oracleInstance.dbid + " gv$active_session_history loaded into sqlite : " + dt.Rows.Count + " rows");
             SaveData(dt, "ash");
         }

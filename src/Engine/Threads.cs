@@ -38,7 +38,7 @@ namespace OraGlance.Engine
         {
             try
             {
-                pv.SaveSystat();
+                pv.SaveSysstat();
                 pv.SaveGAsh();
                 pv.SaveSqlStats();
                 pv.SaveGSQLMonitor();

@@ -139,7 +139,7 @@ namespace OraGlance.Storage
         /// <summary>
         /// Same contract as GetSqlMonitorLastDate, applied to gvsqlstats.
         /// </summary>
-        public DateTime GetSqLStatsLastDate(long dbid)
+        public DateTime GetSqlStatsLastDate(long dbid)
         {
             SQLiteCommand qry;
             qry = new SQLiteCommand(@"select max(sysdate) from gvsqlstats where dbid=" + dbid.ToString(), m_dbConnection);

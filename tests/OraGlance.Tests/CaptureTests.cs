@@ -41,7 +41,7 @@ namespace OraGlance.Tests
             window.mysl.GetAshLastDate(dbid);
             window.mysl.GetSqlMonitorLastDate(dbid);
             window.mysl.GetSessionBlockersLastDate(dbid);
-            window.mysl.GetSqLStatsLastDate(dbid);
+            window.mysl.GetSqlStatsLastDate(dbid);
             window.mysl.CheckTimeAvai(last, dbid);
             window.GetSB(last);
             window.GetMonitor(last);
