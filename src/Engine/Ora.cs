@@ -29,15 +29,15 @@ namespace OraGlance.Engine
         public Ora(OracleConnection ocn)
         {
             // The reader is closed at the end of the using, also when a Get call throws.
-            using (OracleDataReader rr = OraGetReader(ocn, "select name,dbid,DB_UNIQUE_NAME from v$database"))
+            using (OracleDataReader reader = OraGetReader(ocn, "select name,dbid,DB_UNIQUE_NAME from v$database"))
             {
                 // The return value is not checked. If no row is visible, for example without
                 // privileges on v$database, the Get calls below throw.
-                rr.Read();
-                dbname = rr.GetString(0);
+                reader.Read();
+                dbname = reader.GetString(0);
                 // dbid is later used in the SQLite file name and in every per-dbid filter.
-                dbid = rr.GetInt64(1);
-                dbuniquename = rr.GetString(2);
+                dbid = reader.GetInt64(1);
+                dbuniquename = reader.GetString(2);
             }
         }
 

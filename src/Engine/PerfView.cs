@@ -351,10 +351,10 @@ WHERE
             OracleCommand command = new OracleCommand(thesql, oracleConnection);
             // The parameter is unnamed and is bound by position to :date1. It is a TimeStamp, as
             // sample_time is, so the stored sample's fraction of a second is kept.
-            OracleParameter target = new OracleParameter();
-            target.OracleDbType = OracleDbType.TimeStamp;
-            command.Parameters.Add(target);
-            target.Value = lastdate;
+            OracleParameter date1 = new OracleParameter();
+            date1.OracleDbType = OracleDbType.TimeStamp;
+            command.Parameters.Add(date1);
+            date1.Value = lastdate;
             OracleDataReader reader = command.ExecuteReader();
             DataTable dt = new DataTable();
             dt.Load(reader);
@@ -674,18 +674,18 @@ group by sql_id";
             // in the order :dbid, :sqlid, :sqlid. Only the first row read is returned; with no
             // row, GetString throws.
             OracleCommand command = new OracleCommand("select sql_text sqltext from dba_hist_sqltext where dbid=:dbid and sql_id=:sqlid union all select  SQL_FULLTEXT sqltext from gv$sqlstats where sql_id=:sqlid", oracleConnection);
-            OracleParameter target1 = new OracleParameter();
-            target1.OracleDbType = OracleDbType.Int64;
-            command.Parameters.Add(target1);
-            target1.Value = oracleInstance.dbid;
-            OracleParameter target = new OracleParameter();
-            target.OracleDbType = OracleDbType.Varchar2;
-            command.Parameters.Add(target);
-            target.Value = sqlid;
-            OracleParameter target2 = new OracleParameter();
-            target2.OracleDbType = OracleDbType.Varchar2;
-            command.Parameters.Add(target2);
-            target2.Value = sqlid;
+            OracleParameter dbid = new OracleParameter();
+            dbid.OracleDbType = OracleDbType.Int64;
+            command.Parameters.Add(dbid);
+            dbid.Value = oracleInstance.dbid;
+            OracleParameter sqlid1 = new OracleParameter();
+            sqlid1.OracleDbType = OracleDbType.Varchar2;
+            command.Parameters.Add(sqlid1);
+            sqlid1.Value = sqlid;
+            OracleParameter sqlid2 = new OracleParameter();
+            sqlid2.OracleDbType = OracleDbType.Varchar2;
+            command.Parameters.Add(sqlid2);
+            sqlid2.Value = sqlid;
 
             DbDataReader reader = command.ExecuteReader();
             reader.Read();

@@ -39,78 +39,78 @@ namespace OraGlance.Engine
             // Picks the one stored snapshot whose sysdate is nearest the target in whole seconds,
             // then sums each statistic across all rows of that snapshot for this dbid. If several
             // snapshots tie, which one is chosen is not fixed by the query.
-            System.Data.SQLite.SQLiteCommand sc1 = new System.Data.SQLite.SQLiteCommand("select name,sum(value) value,sysdate from gvsysstat where dbid=@dbid and sysdate=(select sysdate from gvsysstat where dbid=@dbid order by abs(strftime('%s', @sysdate) - strftime('%s', sysdate)) limit 1) group by name,sysdate", sl.m_dbConnection);
-            sc1.Parameters.AddWithValue("@dbid", dbid);
+            System.Data.SQLite.SQLiteCommand command = new System.Data.SQLite.SQLiteCommand("select name,sum(value) value,sysdate from gvsysstat where dbid=@dbid and sysdate=(select sysdate from gvsysstat where dbid=@dbid order by abs(strftime('%s', @sysdate) - strftime('%s', sysdate)) limit 1) group by name,sysdate", sl.m_dbConnection);
+            command.Parameters.AddWithValue("@dbid", dbid);
             // The target is sent as text and parsed by strftime, so this format has to match how
             // sysdate is stored or the nearest-snapshot ordering goes wrong.
-            sc1.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
-            var t1 = sc1.ExecuteReader();
-            DataTable sourceTable1 = new DataTable();
-            sourceTable1.Load(t1);
+            command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
+            var reader = command.ExecuteReader();
+            DataTable table = new DataTable();
+            table.Load(reader);
             // With no rows for this dbid, every counter stays zero and snapdate stays
             // DateTime.MinValue.
-            foreach (DataRow r1 in sourceTable1.Rows)
+            foreach (DataRow row in table.Rows)
             {
                 // Statistic names outside this list are skipped, which leaves those fields at
                 // zero.
-                switch (r1["name"] as string)
+                switch (row["name"] as string)
                 {
                     case "user commits":
                         {
-                            this.Ccommit = (long)r1["value"];
+                            this.Ccommit = (long)row["value"];
                             break;
                         }
                     case "session logical reads":
                         {
-                            this.SessLIO = (long)r1["value"];
+                            this.SessLIO = (long)row["value"];
                             break;
                         }
                     case "physical read total IO requests":
                         {
-                            this.PhyRIO = (long)r1["value"];
+                            this.PhyRIO = (long)row["value"];
                             break;
                         }
                     case "physical read total bytes":
                         {
                             // This holds raw bytes despite the MB name; SnapDiff does the
                             // conversion.
-                            this.PhyRMB = (long)r1["value"];
+                            this.PhyRMB = (long)row["value"];
                             break;
                         }
                     case "physical write total IO requests":
                         {
-                            this.PhyWIO = (long)r1["value"];
+                            this.PhyWIO = (long)row["value"];
                             break;
                         }
                     case "physical write total bytes":
                         {
-                            this.PhyWMB = (long)r1["value"];
+                            this.PhyWMB = (long)row["value"];
                             break;
                         }
                     case "parse count (total)":
                         {
-                            this.Tparse = (long)r1["value"];
+                            this.Tparse = (long)row["value"];
                             break;
                         }
                     case "parse count (hard)":
                         {
-                            this.Hparse = (long)r1["value"];
+                            this.Hparse = (long)row["value"];
                             break;
                         }
                     case "execute count":
                         {
-                            this.TotExec = (long)r1["value"];
+                            this.TotExec = (long)row["value"];
                             break;
                         }
                     case "redo size":
                         {
-                            this.RedoMB = (long)r1["value"];
+                            this.RedoMB = (long)row["value"];
                             break;
                         }
                 }
                 // Every row in the result shares one sysdate, so taking it from each row leaves
                 // the snapshot's time.
-                this.snapdate = (DateTime)r1["sysdate"];
+                this.snapdate = (DateTime)row["sysdate"];
             }
         }
     }
