@@ -18,8 +18,7 @@ namespace OraGlance.Engine
 
         {
             OracleCommand comm = new OracleCommand(SqlStatement, ocn);
-            OracleDataReader reader = comm.ExecuteReader();
-            return reader;
+            return comm.ExecuteReader();
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace OraGlance.Storage
                 // max() over zero rows still returns one row holding NULL. GetDateTime then
                 // throws, and the catch turns that into DateTime(0). So "no data" and "unreadable
                 // date" both come back as DateTime(0).
-                if (reader.Read()) return (DateTime)reader.GetDateTime(0);
+                if (reader.Read()) return reader.GetDateTime(0);
                 return new DateTime(0);
             }
             catch (Exception ex)
@@ -108,7 +108,7 @@ namespace OraGlance.Storage
             using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
-                if (reader.Read()) return (DateTime)reader.GetDateTime(0);
+                if (reader.Read()) return reader.GetDateTime(0);
                 return new DateTime(0);
             }
             catch (Exception ex)
@@ -127,7 +127,7 @@ namespace OraGlance.Storage
             using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
-                if (reader.Read()) return (DateTime)reader.GetDateTime(0);
+                if (reader.Read()) return reader.GetDateTime(0);
                 return new DateTime(0);
             }
             catch (Exception ex)
@@ -146,7 +146,7 @@ namespace OraGlance.Storage
             using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
-                if (reader.Read()) return (DateTime)reader.GetDateTime(0);
+                if (reader.Read()) return reader.GetDateTime(0);
                 return new DateTime(0);
             }
             catch (Exception ex)
@@ -166,7 +166,7 @@ namespace OraGlance.Storage
             using (SQLiteDataReader reader = qry.ExecuteReader())
             try
             {
-                if (reader.Read()) return (DateTime)reader.GetDateTime(0);
+                if (reader.Read()) return reader.GetDateTime(0);
                 return new DateTime(0);
             }
             catch (Exception ex)
@@ -564,43 +564,31 @@ DB_UNIQUE_NAME VARCHAR2(999)
             {
                 // Each statement runs at once, so an error such as "table already exists" is thrown
                 // here and the tables created before it are rolled back.
-                SQLiteCommand commi = new SQLiteCommand(this.ashtable, m_dbConnection);
-                commi.ExecuteNonQuery();
+                new SQLiteCommand(this.ashtable, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table ASH ");
-                SQLiteCommand commi32 = new SQLiteCommand(this.dbtable, m_dbConnection);
-                commi32.ExecuteNonQuery();
+                new SQLiteCommand(this.dbtable, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table DBLIST ");
-                SQLiteCommand commi31 = new SQLiteCommand(this.gvsqltable, m_dbConnection);
-                commi31.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsqltable, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table gv$sql ");
-                SQLiteCommand commi30 = new SQLiteCommand(this.gvsqlmonitor, m_dbConnection);
-                commi30.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsqlmonitor, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table gv$sql_monitor ");
-                SQLiteCommand commi29 = new SQLiteCommand(this.gvsysstat, m_dbConnection);
-                commi29.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsysstat, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table gv$sysstat ");
                 // Each index is issued after its table. Moving an index statement above its create
                 // table would fail, because the table would not yet exist.
-                SQLiteCommand commi5 = new SQLiteCommand(this.gvsysstat_idx_1, m_dbConnection);
-                commi5.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsysstat_idx_1, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created index gvsysstat_idx_1 ");
-                SQLiteCommand commi4 = new SQLiteCommand(this.gvsqlmonitor_idx_1, m_dbConnection);
-                commi4.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsqlmonitor_idx_1, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created index gvsqlmonitor_idx_1 ");
-                SQLiteCommand commi3 = new SQLiteCommand(this.ash_idx_1, m_dbConnection);
-                commi3.ExecuteNonQuery();
+                new SQLiteCommand(this.ash_idx_1, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created index ash_idx_1 ");
-                SQLiteCommand commi2 = new SQLiteCommand(this.gvsqlstats, m_dbConnection);
-                commi2.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsqlstats, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table gv$sqlstats ");
-                SQLiteCommand commi1 = new SQLiteCommand(this.gvsqlstats_idx_1, m_dbConnection);
-                commi1.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsqlstats_idx_1, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created index gvsqlstats_idx_1 ");
-                SQLiteCommand commi1a = new SQLiteCommand(this.gvsessionblockers, m_dbConnection);
-                commi1a.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsessionblockers, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created table gvsessionblockers ");
-                SQLiteCommand commi1b = new SQLiteCommand(this.gvsessionblockers_idx_1, m_dbConnection);
-                commi1b.ExecuteNonQuery();
+                new SQLiteCommand(this.gvsessionblockers_idx_1, m_dbConnection).ExecuteNonQuery();
                 logger.Info("sqlite: created index gvsessionblockers_idx_1 ");
                 // "end" commits everything created since "begin".
                 new SQLiteCommand("end", m_dbConnection).ExecuteNonQuery();
